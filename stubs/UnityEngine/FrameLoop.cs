@@ -19,7 +19,7 @@ namespace UnityEngine
         private static string click;
         private static string drawn = "";
 
-        public static double Time => frames * Step;
+        private static double Time => frames * Step;
 
         internal static KeyCode? KeyDown { get; private set; }
 
