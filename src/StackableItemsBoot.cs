@@ -60,6 +60,12 @@ namespace StackableItems
             "MaxAmount","maxAmount","MaxQuantity","maxQuantity","Capacity","capacity"
         };
 
+        // Display name members, read in this order
+        private static readonly string[] DisplayNameCandidates = new[]
+        {
+            "displayName", "DisplayName", "name", "Name", "shortName", "ShortName", "localizedName", "LocalizedName", "title", "Title", "label", "Label"
+        };
+
         // Gear/weapon keywords
         private static readonly string[] GearKeywords = new[]
         {
@@ -293,20 +299,20 @@ namespace StackableItems
         }
 
         /// <summary>
-        /// Failures are silent. FieldInfo.SetValue with a boxed int throws for short, byte and
-        /// other non-int fields, so for those the write never happens while the caller still counts
-        /// it as changed.
+        /// Failures are silent. The value is converted to the member's type, so a value that does
+        /// not fit a short, byte or other non-int member is not written while the caller still
+        /// counts it as changed.
         /// </summary>
         private static void SetInt(MemberInfo m, object obj, int value)
         {
             try
             {
-                if (m is FieldInfo f) { f.SetValue(obj, value); return; }
+                if (m is FieldInfo f) { f.SetValue(obj, Convert.ChangeType(value, f.FieldType)); return; }
                 if (m is PropertyInfo p)
                 {
-                    if (p.GetSetMethod(true) != null) { p.SetValue(obj, value); return; }
+                    if (p.GetSetMethod(true) != null) { p.SetValue(obj, Convert.ChangeType(value, p.PropertyType)); return; }
                     var backing = obj.GetType().GetField("<" + p.Name + ">k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic);
-                    if (backing != null) backing.SetValue(obj, value);
+                    if (backing != null) backing.SetValue(obj, Convert.ChangeType(value, backing.FieldType));
                 }
             }
             catch { }
@@ -538,10 +544,9 @@ namespace StackableItems
 
         /// <summary>
         /// Falls back to the type name, and to "&lt;?&gt;" for null, so the result is never empty.
-        /// Because of this, GetAnyDisplayName always returns at its first check.
         /// </summary>
         private static string GetDisplayName(object o) =>
-            TryGetString(o, new[] { "displayName", "DisplayName", "name", "Name", "shortName", "ShortName", "localizedName", "LocalizedName", "title", "Title", "label", "Label" }) ??
+            TryGetString(o, DisplayNameCandidates) ??
             o?.GetType().Name ?? "<?>";
 
         private static string GetCategoryLabel(object o) =>
@@ -549,9 +554,9 @@ namespace StackableItems
 
         private static string GetAnyDisplayName(object owner, object root)
         {
-            var dn = GetDisplayName(owner);
+            var dn = TryGetString(owner, DisplayNameCandidates);
             if (!string.IsNullOrEmpty(dn)) return dn;
-            dn = GetDisplayName(root);
+            dn = TryGetString(root, DisplayNameCandidates);
             if (!string.IsNullOrEmpty(dn)) return dn;
 
             var subKeys = new[] { "item", "Item", "def", "Def", "template", "Template", "data", "Data" };
@@ -567,14 +572,14 @@ namespace StackableItems
                         if (p != null)
                         {
                             var child = p.GetValue(obj);
-                            var dn2 = GetDisplayName(child);
+                            var dn2 = TryGetString(child, DisplayNameCandidates);
                             if (!string.IsNullOrEmpty(dn2)) return dn2;
                         }
                         var f = t.GetField(k, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                         if (f != null)
                         {
                             var child = f.GetValue(obj);
-                            var dn2 = GetDisplayName(child);
+                            var dn2 = TryGetString(child, DisplayNameCandidates);
                             if (!string.IsNullOrEmpty(dn2)) return dn2;
                         }
                     }
