@@ -127,7 +127,7 @@ namespace StackableItems
             // All passes are scheduled at once. Each call first increments passesRun, then returns
             // early once applied is set.
             foreach (var delay in PASS_DELAYS)
-                Invoke(nameof(ApplyStackChanges), (float)delay);
+                Invoke(nameof(ApplyStackChanges), delay);
         }
 
         // ---------- Settings UI ----------
