@@ -983,11 +983,8 @@ namespace StackableItems
                     }
 
                     // Debug: show any items named "safe" with a quick summary
-                    {
-                        var _disp = GetAnyDisplayName(owner, workObj);
-                        if (_disp != null && _disp.ToLowerInvariant().Contains("safe"))
-                            UnityEngine.Debug.Log($"[Stackable Items] DEBUG SAFE ITEM: name='{GetDisplayName(owner)}', category='{GetCategoryLabel(owner)}', type={owner.GetType().FullName}");
-                    }
+                    if (dnLower.Contains("safe"))
+                        UnityEngine.Debug.Log($"[Stackable Items] DEBUG SAFE ITEM: name='{GetDisplayName(owner)}', category='{GetCategoryLabel(owner)}', type={owner.GetType().FullName}");
 
                     // Gear/weapon deny (rifles etc.)
                     var cls = ClassifyItem(owner, safeMode);
