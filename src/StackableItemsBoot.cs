@@ -884,7 +884,7 @@ namespace StackableItems
                 if (getter == null) { UnityEngine.Debug.Log("[Stackable Items] No valid getter found; scanning entry graph."); }
 
                 int changed = 0, total = 0;
-                int deniedGearWeapons = 0, upgradedTo2x = 0, count1ToN = 0;
+                int deniedGearWeapons = 0, countMultiplied = 0, count1ToN = 0;
                 int forcedTotemsToOne = 0, forcedGPUsToOne = 0, skippedAlreadyProcessed = 0, noStackField = 0;
                 bool loggedFirst = false;
 
@@ -1018,9 +1018,7 @@ namespace StackableItems
                         if (oldVal <= 0) { noStackField++; continue; }
 
                         int newVal = oldVal;
-                        // The counter named upgradedTo2x counts every multiplied item, whatever
-                        // multiplier is in effect.
-                        if (oldVal >= 2) { newVal = oldVal * multiplier; upgradedTo2x++; }
+                        if (oldVal >= 2) { newVal = oldVal * multiplier; countMultiplied++; }
                         else if (oldVal == 1) { newVal = oneToNSet; count1ToN++; }
 
                         if (newVal == oldVal)
@@ -1041,7 +1039,7 @@ namespace StackableItems
                     }
                 }
 
-                UnityEngine.Debug.Log($"[Stackable Items] Done. Changed: {changed}/{total}. Denied gear: {deniedGearWeapons}, multiplied≥2: {upgradedTo2x}, 1→{oneToNSet}: {count1ToN}, forced Totems→1: {forcedTotemsToOne}, forced GPUs→1: {forcedGPUsToOne}, already processed: {skippedAlreadyProcessed}, no stack field: {noStackField}.");
+                UnityEngine.Debug.Log($"[Stackable Items] Done. Changed: {changed}/{total}. Denied gear: {deniedGearWeapons}, multiplied≥2: {countMultiplied}, 1→{oneToNSet}: {count1ToN}, forced Totems→1: {forcedTotemsToOne}, forced GPUs→1: {forcedGPUsToOne}, already processed: {skippedAlreadyProcessed}, no stack field: {noStackField}.");
                 // Setting applied here, right after the first pass that reaches the end of the
                 // loop, makes every later scheduled pass return at the "already applied" check.
                 // The delayed passes therefore only retry after an early return, such as the
