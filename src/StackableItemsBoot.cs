@@ -818,10 +818,10 @@ namespace StackableItems
                 // The game data is located by name at runtime: an assembly named "ItemStatsSystem"
                 // and the first type whose full name contains "ItemAssetsCollection". Each early
                 // return here leaves applied false so that a later scheduled pass can retry.
-                var ns = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == "ItemStatsSystem");
-                if (ns == null) { UnityEngine.Debug.Log("[Stackable Items] ItemStatsSystem assembly not loaded."); return; }
+                var itemStatsAssembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == "ItemStatsSystem");
+                if (itemStatsAssembly == null) { UnityEngine.Debug.Log("[Stackable Items] ItemStatsSystem assembly not loaded."); return; }
 
-                var collectionType = ns.GetTypes().FirstOrDefault(t => t.FullName != null && t.FullName.IndexOf("ItemAssetsCollection", StringComparison.OrdinalIgnoreCase) >= 0);
+                var collectionType = itemStatsAssembly.GetTypes().FirstOrDefault(t => t.FullName != null && t.FullName.IndexOf("ItemAssetsCollection", StringComparison.OrdinalIgnoreCase) >= 0);
                 if (collectionType == null) { UnityEngine.Debug.Log("[Stackable Items] Couldn’t find ItemAssetsCollection."); return; }
 
                 // The singleton is the first non-null static property, or else static field, whose
