@@ -1010,7 +1010,7 @@ namespace StackableItems
                         continue;
                     }
 
-                    // 5) Apply size adjustments for safe items
+                    // Apply size adjustments for safe items
                     {
                         int oldVal = GetInt(member, owner);
                         // A zero or negative size, which includes a failed read that GetInt
